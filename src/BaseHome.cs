@@ -4,6 +4,7 @@ using LuaFramework;
 using sw.util;
 using sw.res;
 using sw;
+using LitJson;
 
 /// <summary>
 /// Bridges game events to the Android platform SDK and turns its string callbacks back into game

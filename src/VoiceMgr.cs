@@ -6,7 +6,6 @@ using YunvaIM;
 using TencentMobileGaming;
 
 using sw.util;
-using sw.ui.view;
 using sw.game;
 
 /// <summary>
@@ -74,6 +73,7 @@ public class VoiceMgr {
 
     //检测是否编辑器
     private void CheckIsEditor() {
+        this.isEditor = Application.isEditor;
     }
 
     #region 事件

@@ -8,7 +8,7 @@ namespace mitevex.sdk
 {
     public class SDKFactory
     {
-        static IHomeInterface sdk;
+        static IHomeInterface sdk = BralezaHome.instance;
 
         public SDKFactory()
         {

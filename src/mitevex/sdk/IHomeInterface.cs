@@ -1,0 +1,9 @@
+namespace mitevex.sdk
+{
+    /// <summary>
+    /// The SDK's shared instance, as SDKFactory hands it out.
+    /// </summary>
+    public interface IHomeInterface
+    {
+    }
+}

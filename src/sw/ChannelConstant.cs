@@ -1,0 +1,8 @@
+namespace sw
+{
+    public class ChannelConstant
+    {
+        public static int appPtid;
+        public static int subChannel;
+    }
+}
