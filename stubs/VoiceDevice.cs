@@ -51,8 +51,8 @@ namespace VoiceDevice
 
     public static class Speaker
     {
-        // The text of the last recording played.
-        public static string played;
+        // The text of the recording being played, until stopped.
+        public static string playing;
 
         public static bool Play(string path)
         {
@@ -60,9 +60,14 @@ namespace VoiceDevice
             {
                 return false;
             }
-            played = Microphone.Heard(path);
-            UnityEngine.Debug.Log("speaker: " + played);
+            playing = Microphone.Heard(path);
+            UnityEngine.Debug.Log("speaker: " + playing);
             return true;
+        }
+
+        public static void Stop()
+        {
+            playing = null;
         }
     }
 

@@ -180,6 +180,7 @@ namespace TencentMobileGaming
 
         public int StopPlayFile()
         {
+            Speaker.Stop();
             return QAVError.OK;
         }
 

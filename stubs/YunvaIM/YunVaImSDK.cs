@@ -175,6 +175,7 @@ namespace YunvaIM
 
         public void RecordStopPlayRequest()
         {
+            Speaker.Stop();
         }
     }
 }
