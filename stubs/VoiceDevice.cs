@@ -39,7 +39,7 @@ namespace VoiceDevice
 
         public static int Duration(string path)
         {
-            return File.Exists(path) ? int.Parse(File.ReadAllLines(path)[0]) : 0;
+            return int.Parse(File.ReadAllLines(path)[0]);
         }
 
         public static string Heard(string path)
