@@ -41,6 +41,8 @@ public class VoiceMgr {
     private double _PlayUrlIndex = 0;          //播放url
     private double _StopPlayIndex = 0;         //停止播放
     private double _StopAndParseIndex = 0;      //停止并且解析
+    private double _StartParseIndex = 0;        //开始解析
+    private double _CancelParseIndex = 0;       //取消解析
     private double _SetIsUseAudioRecord = 0;    //是否使用语音
     private double _InitYunvaId = 0;            //云娃语音初始化
     private double _InitGMEId = 0;              //腾讯语音初始化
@@ -94,18 +96,18 @@ public class VoiceMgr {
     void AddListener() {
         // The start and cancel events for speech-to-text reuse StartRecord and CancelRecord below.
         // Only the stop step differs between plain recording and parsing.
-        EventDispatcher.AddEventListener("start_record_sound", new EventDispatcher.EventBack(StartRecord));
-        EventDispatcher.AddEventListener("stop_record_sound", new EventDispatcher.EventBack(StopRecord));
-        EventDispatcher.AddEventListener("stop_record_and_parse", new EventDispatcher.EventBack(StopRecordAndParse));
-        EventDispatcher.AddEventListener("cancel_record_sound", new EventDispatcher.EventBack(CancelRecord));
+        _StartRecordIndex = EventDispatcher.AddEventListener("start_record_sound", new EventDispatcher.EventBack(StartRecord));
+        _StopRecordIndex = EventDispatcher.AddEventListener("stop_record_sound", new EventDispatcher.EventBack(StopRecord));
+        _StopRecordAndParseIndex = EventDispatcher.AddEventListener("stop_record_and_parse", new EventDispatcher.EventBack(StopRecordAndParse));
+        _CancelRecordIndex = EventDispatcher.AddEventListener("cancel_record_sound", new EventDispatcher.EventBack(CancelRecord));
 
-        EventDispatcher.AddEventListener("play_record_url", new EventDispatcher.EventBack(PlayUrl));
-        EventDispatcher.AddEventListener("stop_play_record", new EventDispatcher.EventBack(StopPlay));
+        _PlayUrlIndex = EventDispatcher.AddEventListener("play_record_url", new EventDispatcher.EventBack(PlayUrl));
+        _StopPlayIndex = EventDispatcher.AddEventListener("stop_play_record", new EventDispatcher.EventBack(StopPlay));
 
         // 语音转文字
-        EventDispatcher.AddEventListener("start_parse_sound", new EventDispatcher.EventBack(StartRecord));
-        EventDispatcher.AddEventListener("stop_parse_sound", new EventDispatcher.EventBack(StopAndParse));
-        EventDispatcher.AddEventListener("cancel_parse_sound", new EventDispatcher.EventBack(CancelRecord));
+        _StartParseIndex = EventDispatcher.AddEventListener("start_parse_sound", new EventDispatcher.EventBack(StartRecord));
+        _StopAndParseIndex = EventDispatcher.AddEventListener("stop_parse_sound", new EventDispatcher.EventBack(StopAndParse));
+        _CancelParseIndex = EventDispatcher.AddEventListener("cancel_parse_sound", new EventDispatcher.EventBack(CancelRecord));
 
         //是否使用语音
         _SetIsUseAudioRecord = EventDispatcher.AddEventListener("set.is.use.audio.record", new EventDispatcher.EventBack(SetIsUseAudioRec));
@@ -128,9 +130,9 @@ public class VoiceMgr {
         EventDispatcher.RemoveEventListener("stop_play_record", _StopPlayIndex);
 
         // 语音转文字
-        EventDispatcher.RemoveEventListener("start_parse_sound", _StartRecordIndex);
+        EventDispatcher.RemoveEventListener("start_parse_sound", _StartParseIndex);
         EventDispatcher.RemoveEventListener("stop_parse_sound", _StopAndParseIndex);
-        EventDispatcher.RemoveEventListener("cancel_parse_sound", _CancelRecordIndex);
+        EventDispatcher.RemoveEventListener("cancel_parse_sound", _CancelParseIndex);
 
         // Each id is reset to -1 after removal, so calling RemoveListener twice does not remove
         // anything a second time.
@@ -196,6 +198,7 @@ public class VoiceMgr {
         {
             LoggerHelper.Warning("语音sdk初始化失败...");
             this.isInit = false;
+            EventListenerManager.RemoveListener(ProtocolEnum.IM_RECORD_VOLUME_NOTIFY, ImRecordVolume);
         }
 
 
@@ -239,7 +242,7 @@ public class VoiceMgr {
         else
         {
             LoggerHelper.Warning(string.Format("语音Init Failed {0}", ret));
-            this.isInit = true;
+            this.isInit = false;
             return;
         }
         // These steps run only after a successful Init. The PTT auth buffer must be applied before
@@ -387,10 +390,10 @@ public class VoiceMgr {
                 }
 
             });
-            impl.start();
             // GME has no volume notification, so a repeating timer polls the recording level
-            // instead.
+            // instead. It starts before the recording, so a start that fails at once stops it.
             VolumeTimerStart();
+            impl.start();
 		}
 	}
 	

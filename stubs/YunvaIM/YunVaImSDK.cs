@@ -61,10 +61,17 @@ namespace YunvaIM
             listeners[protocol] = current + listener;
         }
 
+        public static void RemoveListener(ProtocolEnum protocol, Action<object> listener)
+        {
+            Action<object> current;
+            listeners.TryGetValue(protocol, out current);
+            listeners[protocol] = current - listener;
+        }
+
         internal static void Send(ProtocolEnum protocol, object data)
         {
             Action<object> listener;
-            if (listeners.TryGetValue(protocol, out listener))
+            if (listeners.TryGetValue(protocol, out listener) && listener != null)
             {
                 listener(data);
             }
