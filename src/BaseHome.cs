@@ -516,7 +516,6 @@ public class BaseHome : MonoBehaviour
 
     void initCallback(string result)
     {
-        string appId = string.Empty;
         Debug.Log("fastaccess_Unity initCallback:" + result);
         JsonData resultJsonData = JsonMapper.ToObject(result);
         int resultCode = (int)resultJsonData["resultCode"];
@@ -532,7 +531,7 @@ public class BaseHome : MonoBehaviour
             string biChannel = (string)jsonData["biChannel"];
             AppConfig.channelName = (string)jsonData["channel"];
             AppConfig.channelId = channelID;
-            appId = channelID;
+            string appId = channelID;
             AppConfig.SDKInit = true;
 			
 			// Throws if the "game_php_channel_id" metadata is not an integer string.
@@ -612,10 +611,9 @@ public class BaseHome : MonoBehaviour
             }
 
             PlayerPrefs.SetString("uid", loginCallbackData.channelUid);
-            string playerID = string.Empty;
             // Player id is the lower-cased channel, a dash, then the channel uid. For example "QQ"
             // and "123" give "qq-123". This id is both stored and used to request the server list.
-            playerID = loginCallbackData.channel.ToLower() + "-" + loginCallbackData.channelUid;
+            string playerID = loginCallbackData.channel.ToLower() + "-" + loginCallbackData.channelUid;
             PlayerPrefs.SetString("phpuid", playerID);
             LoginMgr.Instance.PlayIDName = playerID;
 
@@ -875,11 +873,10 @@ public class BaseHome : MonoBehaviour
     {
         bool isSuccess = false;
         string errorDesc = string.Empty;
-        string[] array = null;
         LoggerHelper.Debug("FaceBook callback str = " + str);
         // Expected form is "true|message" or "false|message". Any first field other than exactly
         // "true" is failure, and a missing second field gives an empty description.
-        array = str.Split('|');
+        string[] array = str.Split('|');
         if (array.Length > 0)
         {
             if (array[0] == "true")
@@ -987,16 +984,13 @@ public class BaseHome : MonoBehaviour
     private void qqHuLianCallback(string result)
     {
         LoggerHelper.Debug("qqHuLian callback : \tresult:" + result);
-        string cmd = string.Empty;
-        string token = string.Empty;
-        string[] resArray = null;
 
         // Expects "cmd|token|rest...". For example "a|b|c|d" gives cmd "a", token "b", and after
         // removing "a|b|" (4 characters) the array ["c", "d"]. Input with no '|' throws at
         // resArray[1].
-        resArray = result.Split('|');
-        cmd = resArray[0];
-        token = resArray[1];
+        string[] resArray = result.Split('|');
+        string cmd = resArray[0];
+        string token = resArray[1];
 
         if (resArray.Length > 2)
         {
@@ -1024,21 +1018,18 @@ public class BaseHome : MonoBehaviour
 
     public void CheckIsOpenFromOppo(params object[] args)
     {
-        bool checkRst = false;
-        checkRst = BralezaHome.instance.CheckIsOpenFromOppo();
+        bool checkRst = BralezaHome.instance.CheckIsOpenFromOppo();
         Debug.Log("CheckIsOpenFromOppo checkRst = " + checkRst);
         EventDispatcher.DispatchEventMainThread("sdk.return.is.open.by.oppo.center", checkRst);
     }
 
     public void GetOppoVipLevelRequest(params object[] args)
     {
-        string str = string.Empty;
-
         // Uses the channel uid from the last successful login; before any login it is whatever
         // loginCallbackData holds by default.
-        str = BralezaHome.instance.GetOppoVipLevelRequest(this.loginCallbackData.channelUid);
-        Debug.Log("GetOppoVipLevelRequest str = " + str);
-        EventDispatcher.DispatchEventMainThread("sdk.return.oppo.vip.level", str);
+        string vipLevel = BralezaHome.instance.GetOppoVipLevelRequest(this.loginCallbackData.channelUid);
+        Debug.Log("GetOppoVipLevelRequest str = " + vipLevel);
+        EventDispatcher.DispatchEventMainThread("sdk.return.oppo.vip.level", vipLevel);
     }
     public bool GetIsMK()
     {
@@ -1131,12 +1122,11 @@ public class BaseHome : MonoBehaviour
 
     private void CallExtData(params object[] args)
     {
-        string str = string.Empty;
         List<string> argList = new List<string>();
         // args[0] is the method name. The following arguments fill five string slots in order, and
         // unused slots stay empty. For example ("m", 1) sends "m" with "1" and four empty strings.
         // More than five extra arguments throws when indexing argList.
-        str = args[0].ToString();
+        string methodName = args[0].ToString();
         for (int i = 1; i < 6; i++)
         {
             argList.Add(string.Empty);
@@ -1148,18 +1138,17 @@ public class BaseHome : MonoBehaviour
                 argList[i - 1] = args[i].ToString();
             }
         }
-        LoggerHelper.Debug("u3d CallExtData:" + str + "(" + argList[0] + "," + argList[1] + "," + argList[2] + "," + argList[3] + "," + argList[4] + ")");
-        MKHome.instance.CallExtData(str, argList[0], argList[1], argList[2], argList[3], argList[4]);
+        LoggerHelper.Debug("u3d CallExtData:" + methodName + "(" + argList[0] + "," + argList[1] + "," + argList[2] + "," + argList[3] + "," + argList[4] + ")");
+        MKHome.instance.CallExtData(methodName, argList[0], argList[1], argList[2], argList[3], argList[4]);
     }
 
     private void CallExtMethod(params object[] args)
     {
-        string json = string.Empty;
         if (isMK)
         {
             // The whole argument array, method name included, is encoded as one JSON array.
             // Nothing is sent off the MK platform.
-            json = MiniJSON.jsonEncode(args);
+            string json = MiniJSON.jsonEncode(args);
             LoggerHelper.Debug("CallExtMethodJson:"+json);
             MKHome.instance.CallExtMethodJson(json);
         }
@@ -1167,7 +1156,6 @@ public class BaseHome : MonoBehaviour
 
     public bool GetPermission(string permission)
     {
-        bool result = BralezaHome.instance.androidContext().Call<bool>("GetPermission", permission);
-        return result;
+        return BralezaHome.instance.androidContext().Call<bool>("GetPermission", permission);
     }
 }
