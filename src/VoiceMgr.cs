@@ -356,7 +356,7 @@ public class VoiceMgr {
                     return;
                 }
 
-                if (code == 0)
+                if (code == QAVError.OK)
                 {
                     LoggerHelper.Debug("录制完成:" + filePath);
                     this.recFilePath = filePath;
@@ -597,7 +597,7 @@ public class VoiceMgr {
             // the path argument.
             FileUploadDelegateImpl impl = new FileUploadDelegateImpl((code, filepath, fileid) =>
             {
-                if (code == 0)
+                if (code == QAVError.OK)
                 {
                     LoggerHelper.Debug("上传成功:" + fileid);
                     this.downLoadUrl = fileid;
@@ -647,7 +647,7 @@ public class VoiceMgr {
         {
             FileUploadDelegateImpl impl = new FileUploadDelegateImpl((code, filepath, fileid) =>
             {
-                if (code == 0)
+                if (code == QAVError.OK)
                 {
                     LoggerHelper.Debug("上传成功:" + fileid);
                     this.downLoadUrl = fileid;
@@ -673,7 +673,7 @@ public class VoiceMgr {
         if (this.isUseGME) {
             FileDownloadDelegateImpl impl = new FileDownloadDelegateImpl((code, filepath, fileid) =>
             {
-                if (code == 0)
+                if (code == QAVError.OK)
                 {
                     LoggerHelper.Debug("下载成功:" + filepath);
                     PlaySaved(filepath);
@@ -746,7 +746,7 @@ public class VoiceMgr {
                     return;
                 }
 
-                if (code == 0)
+                if (code == QAVError.OK)
                 {
                     LoggerHelper.Debug("播放完成" + Convert.ToString(code));
                 }
@@ -870,7 +870,7 @@ internal class AudioRecordDelegateImpl
         string filePath = Application.persistentDataPath + string.Format("/{0}.silk", sUid++);//只支持silk不支持mp3
 
         int ret = ITMGContext.GetInstance().GetPttCtrl().StartRecording(filePath);
-        if (ret != 0)
+        if (ret != QAVError.OK)
         {
             // A failure to start is reported at once with code -1, through the same path, which
             // also unsubscribes.
